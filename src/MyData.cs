@@ -62,7 +62,9 @@ namespace PELNORIO
 
         public void NotifyPropertyChanged<T>(Expression<Func<T>> property)
         {
-            if (_propertyChanged != null)
+            PropertyChangedEventHandler handler = _propertyChanged;
+
+            if (handler != null)
             {
                 // Only a plain member access such as () => TheValue yields a name; other lambdas
                 // raise nothing.
@@ -70,7 +72,7 @@ namespace PELNORIO
 
                 if (memberExpression != null)
                 {
-                    _propertyChanged(this, new PropertyChangedEventArgs(memberExpression.Member.Name));
+                    handler(this, new PropertyChangedEventArgs(memberExpression.Member.Name));
                 }
             }
 

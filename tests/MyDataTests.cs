@@ -78,6 +78,13 @@ namespace PELNORIO.Tests
             data.TheValue = "one";
 
             Assert.Equal(0, calls);
+
+            OnTwoThreads(100000, () =>
+            {
+                data.PropertyChanged += handler;
+                data.PropertyChanged -= handler;
+                data.TheValue = "one";
+            });
         }
 
         [Fact]
